@@ -86,6 +86,9 @@ namespace nsAMap
             viewImage.Margin = new Thickness(canvas.Width * 0.05);
             viewImage.Source = rtb;
 
+            Size pageSize = new Size(pd.PrintableAreaWidth, pd.PrintableAreaHeight);
+            viewImage.Measure(pageSize);
+            viewImage.Arrange(new Rect(pageSize));
             pd.PrintVisual(viewImage, owner.Title);
             this.Close();
         }
