@@ -21,7 +21,12 @@ namespace nsAMap
             this.Topmost = true;
 
             LocalPrintServer lpServer = new LocalPrintServer();
-            string defaultPrinter = lpServer.DefaultPrintQueue.Name;
+            // FullName is \\server\printer for a shared network printer, as InstalledPrinters lists it;
+            // there is no default queue when no printer is installed.
+            PrintQueue defaultQueue = lpServer.DefaultPrintQueue;
+            string defaultPrinter = defaultQueue?.FullName;
+            defaultQueue?.Dispose();
+            lpServer.Dispose();
             foreach (string pName in System.Drawing.Printing.PrinterSettings.InstalledPrinters)
             {
                 cb_Printer.Items.Add(pName);
@@ -53,12 +58,18 @@ namespace nsAMap
 
         private void bu_Print_Click(object sender, RoutedEventArgs e)
         {
+            // With no printer installed there is none selected to print to.
+            if (cb_Printer.SelectedItem == null) return;
             // A PrintDialog is used only to send the visual; it is never shown, so the queue and
             // ticket come from this window's choices.
             PrintDialog pd = new PrintDialog();
             LocalPrintServer lpServer = new LocalPrintServer();
 
-            pd.PrintQueue = lpServer.GetPrintQueue(cb_Printer.SelectedItem.ToString());
+            // A shared network printer is listed as \\server\printer; its queue is on that server.
+            string pName = cb_Printer.SelectedItem.ToString();
+            int sep = pName.LastIndexOf('\\');
+            PrintServer pServer = pName.StartsWith(@"\\") ? new PrintServer(pName.Substring(0, sep)) : lpServer;
+            pd.PrintQueue = pServer.GetPrintQueue(pName.Substring(sep + 1));
 
             PrintTicket ticket = pd.PrintTicket;
             PaperSize_Set(ticket);
@@ -66,15 +77,17 @@ namespace nsAMap
 
             // print
             Canvas canvas = new Canvas();
-            // This uses the owner's canvas itself, not a copy, so the clip set below stays on the
-            // main view after printing.
+            // This uses the owner's canvas itself, not a copy, so its own clip is put back after
+            // rendering.
             canvas = owner.CV0;
-            // Sizes are scaled from 96 DIPs to device pixels; at dpiX 144 a 1000-wide canvas
-            // becomes 1500 pixels.
-            canvas.Clip = new RectangleGeometry() { Rect = new Rect(0, 0, canvas.Width * owner.dpiX / 96d, canvas.Height * owner.dpiY / 96d) };
+            Geometry viewClip = canvas.Clip;
+            // The clip is in canvas units; the bitmap's size is scaled from 96 DIPs to device pixels,
+            // so at dpiX 144 a 1000-wide canvas becomes 1500 pixels.
+            canvas.Clip = new RectangleGeometry() { Rect = new Rect(0, 0, canvas.Width, canvas.Height) };
 
             RenderTargetBitmap rtb = new RenderTargetBitmap((int)(canvas.Width * owner.dpiX / 96d), (int)(canvas.Height * owner.dpiY / 96d), owner.dpiX, owner.dpiY, PixelFormats.Pbgra32);
             rtb.Render(canvas);
+            canvas.Clip = viewClip;
 
             Image viewImage = new Image();
             viewImage.HorizontalAlignment = HorizontalAlignment.Stretch;
@@ -90,6 +103,9 @@ namespace nsAMap
             viewImage.Measure(pageSize);
             viewImage.Arrange(new Rect(pageSize));
             pd.PrintVisual(viewImage, owner.Title);
+            pd.PrintQueue.Dispose();
+            if (pServer != lpServer) pServer.Dispose();
+            lpServer.Dispose();
             this.Close();
         }
 
