@@ -76,10 +76,9 @@ namespace nsAMap
             ticket.CopyCount = int.Parse(cb_Copy.SelectedItem.ToString());
 
             // print
-            Canvas canvas = new Canvas();
             // This uses the owner's canvas itself, not a copy, so its own clip is put back after
             // rendering.
-            canvas = owner.CV0;
+            Canvas canvas = owner.CV0;
             Geometry viewClip = canvas.Clip;
             // The clip is in canvas units; the bitmap's size is scaled from 96 DIPs to device pixels,
             // so at dpiX 144 a 1000-wide canvas becomes 1500 pixels.
